@@ -41,6 +41,10 @@ namespace Cabeo_BD.Tests
 
             Assert.Equal(1, cabeo.ProgramLogin(new Object[] { "ana", "" }, out datos, out error));
             Assert.Equal("Usuario o clave no válidos", error);
+
+            ReiniciarServidor(); // una conexión caída no es un ingreso
+            Assert.Equal(1, cabeo.ProgramLogin(new Object[] { "ana", "secreta" }, out datos, out error));
+            Assert.NotEqual("", error);
             cabeo.Dispose();
         }
 

@@ -318,13 +318,13 @@ namespace KBpCabeoBD
             {
                 p_data_out = 0;
                 p_txtError = excepcion.Message;
-                return 0;
+                return 1;
             }
             catch(System.TimeoutException excepcion)
             {
                 p_data_out = 0;
                 p_txtError = excepcion.Message;
-                return 0;
+                return 1;
             }
             catch (Exception excepcion)
             {
