@@ -112,7 +112,7 @@ namespace Cabeo_BD.Tests
         public void AS_ApplyUpdates_AS_Execute_y_AS_GetRecords_escriben_y_leen_el_proveedor()
         {
             var cabeo = Servidor.Conectar();
-            Object parametros = null, owner = null;
+            Object parametros = DBNull.Value, owner = null; // sin parámetros, como los manda el host
             Int32 errores, registros;
             cabeo.AS_Execute("T_AS", "CREATE TABLE T_AS (CODIGO, NOMBRE)", ref parametros, ref owner);
 

@@ -274,6 +274,8 @@ namespace KBpCabeoBD
 
         public void AS_Execute(String ProviderName, String CommandText, ref Object Params, ref Object OwnerData)
         {
+            if (Params is System.DBNull)
+                Params = "";
             try
             {
                 com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
