@@ -12,7 +12,7 @@ namespace KBpCabeoBD
     [ComVisible(true), Guid("7079842B-084A-48F9-8DDC-C9360B3A6F3B")]
     public interface IKBpCabeo
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String servidor, String puerto);
         Int32 ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         Int32 Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -30,8 +30,8 @@ namespace KBpCabeoBD
         Object g_data_in,
             g_data_out;
         String g_Txterror,
-            g_valueA,
-            g_valueB;
+            g_servidor,
+            g_puerto;
         String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
          //---------------------------------------------------------
         //Funciones de configuracion
@@ -42,15 +42,15 @@ namespace KBpCabeoBD
         }
 
         void InicializaServer() {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
         }
-         public void Set_Appserver(String valueA, String valueB)
+         public void Set_Appserver(String servidor, String puerto)
          {
-             g_valueA = valueA;
-             g_valueB = valueB;
-             var client = new ServiceWrapper<IKBpCabeoWCF>(valueA, valueB);
+             g_servidor = servidor;
+             g_puerto = puerto;
+             var client = new ServiceWrapper<IKBpCabeoWCF>(servidor, puerto);
              com = client.Channel;
         }
         
