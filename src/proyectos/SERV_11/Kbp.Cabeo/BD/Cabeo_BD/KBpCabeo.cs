@@ -125,10 +125,10 @@ namespace KBpCabeoBD
             }
             try
             {
-                Object varDelta = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText,
+                Object varDatos = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText,
                                                 ref ArrParams, ref OwnerData);
                 Params = "";
-                return varDelta;
+                return varDatos;
             }
             catch (System.ServiceModel.FaultException excepcion)
             {
@@ -137,18 +137,18 @@ namespace KBpCabeoBD
             catch (System.ServiceModel.CommunicationException )
             {
                 InicializaServer();
-                Object varDelta = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText,
+                Object varDatos = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText,
                                                 ref ArrParams, ref OwnerData);
                 Params = "";
-                return varDelta;
+                return varDatos;
             }
             catch (System.TimeoutException )
             {
                 InicializaServer();
-                Object varDelta = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText,
+                Object varDatos = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText,
                                                 ref ArrParams, ref OwnerData);
                 Params = "";
-                return varDelta;
+                return varDatos;
             }
             catch (Exception excepcion)
             {
@@ -308,9 +308,9 @@ namespace KBpCabeoBD
                 g_data_in = p_data_in;
                 Object[] arrDatain = (object[])p_data_in;
                 object[] arrDataOut;
-                Int32 filaDatain = com.ProgramLogin(arrDatain, out arrDataOut, out p_txtError);
+                Int32 resultado = com.ProgramLogin(arrDatain, out arrDataOut, out p_txtError);
                 p_data_out = arrDataOut;
-                return filaDatain;
+                return resultado;
             }
             catch (System.ServiceModel.FaultException excepcion)
             {
@@ -347,9 +347,9 @@ namespace KBpCabeoBD
             try
             {
                 object[] arrDataOut;
-                Int32 filaDatain = com.Generic(ArrData, out arrDataOut);
+                Int32 resultado = com.Generic(ArrData, out arrDataOut);
                 pDataOUT = arrDataOut;
-                return filaDatain;
+                return resultado;
             }
             catch (System.ServiceModel.FaultException excepcion)
             {
@@ -501,9 +501,9 @@ namespace KBpCabeoBD
 
             try
             {
-                Object[] arrPrograma = (object[])pDataIN;
+                Object[] arrDatain = (object[])pDataIN;
                 Object[] arrDataOut;
-                Int32 result = com.EjecutarSQL(arrPrograma, out arrDataOut, out pStError);
+                Int32 result = com.EjecutarSQL(arrDatain, out arrDataOut, out pStError);
                 pDataOUT = arrDataOut;
                 return result;
             }
@@ -514,18 +514,18 @@ namespace KBpCabeoBD
             catch (System.ServiceModel.CommunicationException )
             {
                 InicializaServer();
-                Object[] arrPrograma = (object[])pDataIN;
+                Object[] arrDatain = (object[])pDataIN;
                 Object[] arrDataOut;
-                Int32 result = com.EjecutarSQL(arrPrograma, out arrDataOut, out pStError);
+                Int32 result = com.EjecutarSQL(arrDatain, out arrDataOut, out pStError);
                 pDataOUT = arrDataOut;
                 return result;
             }
             catch (System.TimeoutException )
             {
                 InicializaServer();
-                Object[] arrPrograma = (object[])pDataIN;
+                Object[] arrDatain = (object[])pDataIN;
                 Object[] arrDataOut;
-                Int32 result = com.EjecutarSQL(arrPrograma, out arrDataOut, out pStError);
+                Int32 result = com.EjecutarSQL(arrDatain, out arrDataOut, out pStError);
                 pDataOUT = arrDataOut;
                 return result;
             }
