@@ -450,8 +450,7 @@ namespace KBpCabeoBD
             try
             {
                 Object[] arrDatain = (object[])pDataIN;
-                int resultado = com.GenerarRMT(arrDatain);
-                return resultado;
+                return com.GenerarRMT(arrDatain);
             }
             catch (System.ServiceModel.FaultException excepcion)
             {
